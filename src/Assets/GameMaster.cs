@@ -820,7 +820,7 @@ public class GameMaster : MonoBehaviour
 	/// <summary>
 	/// Shows the info text and game message
 	/// </summary>
-	public void ShowInfoText(string text, bool isWarning)
+	public void ShowInfoText(string text, bool isWarning = true)
 	{
 		if(InfoText == null)
 		{	
@@ -842,7 +842,7 @@ public class GameMaster : MonoBehaviour
 	/// <summary>
 	/// Hides the info text
 	/// </summary>
-	public void HideInfoText(bool isWarning)
+	public void HideInfoText(bool isWarning = true)
 	{
 		// Destory it 
 		if(InfoText)

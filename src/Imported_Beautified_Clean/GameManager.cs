@@ -111,7 +111,7 @@ public class GameManager : MonoBehaviour
 		}
 
 	}
-	public void SetCameraTarget( Transform trans, float transDuration, bool force )
+	public void SetCameraTarget( Transform trans, float transDuration, bool force = false )
 	{
 		// Check first
 		if ( CurrentCameraTarget != trans || force )
