@@ -253,6 +253,7 @@ public static class Scenes
 		gm.LevelObj = level;
 		gm.FlyingMagnet = magnet.transform;
 		rig.AddComponent<MotifPlayer>().SFXMofits = new AudioClip[] { Clip("Motif") };
+		Make("LevelInput").AddComponent<LevelInput>();
 	}
 
 	public static LevelObject Block(Vector3 position, Transform level)
