@@ -48,12 +48,12 @@ public static class Scenes
 		return go;
 	}
 
-	static T Add<T>(string name, Transform parent) where T : Component, new()
+	public static T Add<T>(string name, Transform parent) where T : Component, new()
 	{
 		return Make(name, parent).AddComponent<T>();
 	}
 
-	static Text Label(string name, Transform parent)
+	public static Text Label(string name, Transform parent)
 	{
 		return Add<Text>(name, parent);
 	}
@@ -211,12 +211,9 @@ public static class Scenes
 	}
 
 	// A level: a path of walkable blocks from the origin, the last one the exit; the robot starts on the first
-	static void Level(params Vector3[] path)
+	public static GameObject Level(params Vector3[] path)
 	{
-		GameObject level = Make("Level");
-		LevelManager manager = level.AddComponent<LevelManager>();
-		manager.Theme = Theme(level.transform);
-
+		GameObject level = LevelRoot();
 		Block(Vector3.zero, level.transform);
 		for (int i = 0; i < path.Length; i++)
 		{
@@ -228,7 +225,7 @@ public static class Scenes
 		}
 		Make("ExitDir", level.transform.GetChild(level.transform.childCount - 1), Vector3.up);
 
-		PlayerScript robot = Robot(level.transform, new Vector3(0, 0.5f, 0));
+		Robot(level.transform, new Vector3(0, 0.5f, 0));
 
 		Vector3 exit = path[path.Length - 1];
 		FlyingMagnet magnet = Add<FlyingMagnet>("FlyingMagnet", null);
@@ -241,19 +238,33 @@ public static class Scenes
 		magnet.Anim = magnet.gameObject.AddComponent<Animator>();
 		magnet.SFXDropingOff = Clip("MagnetDrop");
 
-		// The camera rig: an isometric view of the level
+		Rig(level).FlyingMagnet = magnet.transform;
+		Make("LevelInput").AddComponent<LevelInput>();
+		return level;
+	}
+
+	// The level's root with its LevelManager and theme
+	public static GameObject LevelRoot()
+	{
+		GameObject level = Make("Level");
+		level.AddComponent<LevelManager>().Theme = Theme(level.transform);
+		return level;
+	}
+
+	// The camera rig: an isometric view of the level, with its vignette
+	public static GameManager Rig(GameObject level)
+	{
 		GameObject rig = Make("GameManager");
 		rig.transform.rotation = Quaternion.Euler(30, 45, 0);
 		rig.transform.position = new Vector3(1.5f, 0, 0.5f) - rig.transform.forward * 15.0f;
 		MainCamera(rig.transform);
 		GameObject vignette = Make("Vignette", rig.transform, new Vector3(0, 0, 1));
-		vignette.AddComponent<MeshRenderer>().sharedMaterial = manager.Theme.Shaders.Vignette;
+		vignette.AddComponent<MeshRenderer>().sharedMaterial = level.GetComponent<LevelManager>().Theme.Shaders.Vignette;
 		vignette.AddComponent<VignetteController>();
 		GameManager gm = rig.AddComponent<GameManager>();
 		gm.LevelObj = level;
-		gm.FlyingMagnet = magnet.transform;
 		rig.AddComponent<MotifPlayer>().SFXMofits = new AudioClip[] { Clip("Motif") };
-		Make("LevelInput").AddComponent<LevelInput>();
+		return gm;
 	}
 
 	public static LevelObject Block(Vector3 position, Transform level)
@@ -283,6 +294,10 @@ public static class Scenes
 		robot.Shadow.AddComponent<MeshRenderer>().sharedMaterial = Mat("Shadow");
 		robot.Shield = Make("Shield", go.transform);
 		robot.Shield.SetActive(false);
+		// What a tap on the robot hits
+		GameObject touch = Make("Touch", go.transform);
+		touch.layer = LayerMask.NameToLayer("Interactable");
+		touch.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
 		return robot;
 	}
 

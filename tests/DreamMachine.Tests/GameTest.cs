@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Facebook.Unity;
 using UnityEngine;
 using Xunit;
@@ -59,6 +60,33 @@ public abstract class GameTest : IDisposable
 		Assert.True(Scenes.RunUntil(() => Find<UILevelIntroController>().TheCanvasGroup.alpha >= 1.0f, 60));
 		Find<UILevelIntroController>().StartLevel();
 		return Find<PlayerScript>();
+	}
+
+	// A level of the game's own built by the test in place of a scene of the example's
+	protected static void ReplaceScene(int index, Action build)
+	{
+		Host.scenes[index] = new KeyValuePair<string, Action>(Host.scenes[index].Key, build);
+	}
+
+	// Only this scene, loaded first: the level runs on its own, without the GameMaster
+	protected static void LoadStandalone(Action build)
+	{
+		Host.scenes.Clear();
+		Host.AddScene("Test", build);
+		Host.LoadFirstScene();
+		Step();
+	}
+
+	// One finger, held for the frames given, then lifted
+	protected static void Press(Vector2 position, int frames)
+	{
+		Host.SetTouches(new Touch { position = position, phase = TouchPhase.Began });
+		Step();
+		Host.SetTouches(new Touch { position = position, phase = TouchPhase.Stationary });
+		Step(frames);
+		Host.SetTouches(new Touch { position = position, phase = TouchPhase.Ended });
+		Step();
+		Host.SetTouches();
 	}
 
 	protected static bool RunUntil(Func<bool> condition, int maxFrames = 600)

@@ -20,7 +20,7 @@ public class EffectTrigger : MonoBehaviour {
 
 	public void TriggerEffect(int index) {
 		if (index < Particles.Length) {
-			ParticleSystem[] systems = gameObject.GetComponentsInChildren<ParticleSystem> ();
+			ParticleSystem[] systems = Particles[index].GetComponentsInChildren<ParticleSystem> ();
 			foreach (ParticleSystem system in systems) {
 				if (system) {
 					system.Clear ();

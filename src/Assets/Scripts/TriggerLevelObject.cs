@@ -203,7 +203,7 @@ public class TriggerLevelObject : MonoBehaviour
 				isOn = true;
 			}
 			
-			if(Type == TriggerType.DualStateSwitch)
+			if(Type == TriggerType.DualStateSwitch || Type == TriggerType.PressurePad)
 			{
 				isOn = true;
 			}
