@@ -63,7 +63,7 @@ public class InteractTests : GameTest
 			Step();
 		}
 		io.StopMove();
-		AudioSource startEnd = io.gameObject.GetComponents<AudioSource>()[0];
+		AudioSource startEnd = io.GetComponents<AudioSource>()[0];
 		Assert.Equal(new[] { "Start", "End" }, startEnd.oneShots.ConvertAll(c => c.name));
 		Assert.True(RunUntil(() => !GameManager.instance.IsInteracting(), 90));
 		float turned = io.transform.localRotation.eulerAngles.y;
