@@ -170,9 +170,10 @@ namespace UnityEngine
 			}
 		}
 
+		// 0..360, without the float noise of the conversion
 		static float Wrap(float angle)
 		{
-			angle %= 360f;
+			angle = (float)Math.Round(angle % 360f, 4);
 			if (angle < 0)
 				angle += 360f;
 			return angle >= 359.9995f ? 0 : angle;
