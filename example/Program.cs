@@ -10,6 +10,8 @@ public static class Program
 {
 	public static int Main()
 	{
+		using GameServer server = new GameServer();
+		Scenes.ServerURL = server.Url;
 		string prefsFile = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json");
 		Host.PlayerPrefsFile = prefsFile;
 		Scenes.Register();
@@ -19,7 +21,8 @@ public static class Program
 		Check(Scenes.RunUntil(() => Application.loadedLevel == 1, 10), "the splash");
 		Scenes.Splash.LoadSubLevel();
 		Check(Scenes.RunUntil(() => Application.loadedLevel == 2, 10), "the frontend");
-		Host.Step(Scenes.FrameTime);
+		// The frontend logs on to the game server
+		Check(Scenes.RunUntil(() => DatabaseInterface.instance.PlayerID != 0, 100), "the game server");
 		FrontendHandler frontend = UnityEngine.Object.FindObjectOfType<FrontendHandler>();
 		Debug.Log("Frontend: " + frontend.ChapterText.text + ", " + frontend.LevelText.text + ", score " + frontend.ScoreText.text
 			+ ", upgrade " + frontend.UpgradeText.text + (frontend.TimeObject.gameObject.activeSelf ? ", best time " + frontend.BestTime.text : ""));
@@ -38,7 +41,7 @@ public static class Program
 
 		PlayerPrefs.Save();
 		SaveLoad save = SaveLoad.instance;
-		Debug.Log("Summary: score " + save.CurrentScore + ", upgrade level " + save.CurrentUpgrade
+		Debug.Log("Summary: player id " + DatabaseInterface.instance.PlayerID + ", score " + save.CurrentScore + ", upgrade level " + save.CurrentUpgrade
 			+ ", best time of level 2 (scene 4) " + HelperFunctions.ComposeTimeString(save.GetBestLevelTime(1)) + " (" + save.GetBestLevelTime(1).ToString("F2") + " s)"
 			+ ", levels completed " + save.LevelsCompleted + ", PlayerPrefs saved to " + prefsFile);
 		return 0;

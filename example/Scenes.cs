@@ -12,6 +12,7 @@ public static class Scenes
 	public const float FrameTime = 1.0f / 30.0f;
 
 	public static LoadSubLevelObject Splash;	// The splash, whose animation event loads the frontend
+	public static string ServerURL;				// Where the game server answers, when not at the address the game names
 
 	public static void Register()
 	{
@@ -75,7 +76,9 @@ public static class Scenes
 		go.AddComponent<SaveLoad>().MasterMixer = new AudioMixer("SFXVol", "MusicVol");
 		go.AddComponent<SocialHandler>();
 		go.AddComponent<Leaderboards>();
-		go.AddComponent<DatabaseInterface>();
+		DatabaseInterface database = go.AddComponent<DatabaseInterface>();
+		if (ServerURL != null)
+			database.ServerURL = ServerURL;
 		UIAudioManager audio = go.AddComponent<UIAudioManager>();
 		audio.SFXSoft = Clip("Soft");
 		audio.SFXHard = Clip("Hard");

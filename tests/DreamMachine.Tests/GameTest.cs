@@ -17,6 +17,9 @@ public abstract class GameTest : IDisposable
 		ForceTouchPlugin.State = ForceTouchState.Unsupported;
 		ForceTouchPlugin.Touches.Clear();
 		FB.LogOut();
+		TwitterPost.Outcome = TwitterPost.TwitterReturn.Successful;
+		// No game server unless a test starts one: nothing listens here
+		Scenes.ServerURL = "http://127.0.0.1:1/php/DreamMachine.php";
 		Scenes.Register();
 	}
 
@@ -87,6 +90,23 @@ public abstract class GameTest : IDisposable
 		Host.SetTouches(new Touch { position = position, phase = TouchPhase.Ended });
 		Step();
 		Host.SetTouches();
+	}
+
+	// What the game logs while the action runs
+	protected static string Log(Action action)
+	{
+		System.IO.TextWriter console = Console.Out;
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
 	}
 
 	protected static bool RunUntil(Func<bool> condition, int maxFrames = 600)

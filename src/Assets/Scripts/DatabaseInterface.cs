@@ -17,6 +17,9 @@ public class DatabaseInterface : MonoBehaviour {
 
 	public string DBMessage;
 
+	// The game server's log on script
+	public string ServerURL = "http://www.gameserver.example/php/DreamMachine.php";
+
 	public static DatabaseInterface instance {
 		get; private set;
 	}
@@ -55,7 +58,7 @@ public class DatabaseInterface : MonoBehaviour {
 		}
 
 
-		string usePort = "http://www.gameserver.example/php/DreamMachine.php?command=LogOn"+uploadDataPara;
+		string usePort = ServerURL + "?command=LogOn"+uploadDataPara;
 		WWW www = new WWW (usePort);
 		StartCoroutine(WaitForLogOn(www));
 	}
@@ -92,7 +95,7 @@ public class DatabaseInterface : MonoBehaviour {
 			string[] split = logParam.Split('=');
 			if (split.Length > 1) {
 				DBMessage = split [1];
-				PendingMessage = false;
+				PendingMessage = true;
 				Debug.Log ("DB: Message " + DBMessage);
 			}
 		} else if (logParam.StartsWith ("predac=")) {
