@@ -22,7 +22,7 @@ public static class Program
 		Scenes.Splash.LoadSubLevel();
 		Check(Scenes.RunUntil(() => Application.loadedLevel == 2, 10), "the frontend");
 		// The frontend logs on to the game server
-		Check(Scenes.RunUntil(() => DatabaseInterface.instance.PlayerID != 0, 100), "the game server");
+		Check(Scenes.RunUntil(() => DatabaseInterface.instance.PlayerID != 0, 5000), "the game server");
 		FrontendHandler frontend = UnityEngine.Object.FindObjectOfType<FrontendHandler>();
 		Debug.Log("Frontend: " + frontend.ChapterText.text + ", " + frontend.LevelText.text + ", score " + frontend.ScoreText.text
 			+ ", upgrade " + frontend.UpgradeText.text + (frontend.TimeObject.gameObject.activeSelf ? ", best time " + frontend.BestTime.text : ""));

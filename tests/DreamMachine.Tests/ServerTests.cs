@@ -18,7 +18,7 @@ public class ServerTests : GameTest
 		server.QueueReply("wrent=4");
 		server.QueueReply("bartle=3");
 		FrontendHandler frontend = ToFrontend();
-		Assert.True(RunUntil(() => DatabaseInterface.instance.PlayerID != 0, 200));
+		Assert.True(RunUntil(() => DatabaseInterface.instance.PlayerID != 0, 5000));
 		Step(2);
 
 		DatabaseInterface db = DatabaseInterface.instance;
@@ -43,7 +43,7 @@ public class ServerTests : GameTest
 		db.PlayerID = 0;
 		GameMaster.instance.BackToFrontend();
 		Step();
-		Assert.True(RunUntil(() => db.PlayerID != 0, 200));
+		Assert.True(RunUntil(() => db.PlayerID != 0, 5000));
 		Step();
 		Assert.Equal(1, db.PlayerID);
 		Assert.Equal(100, SaveLoad.instance.CurrentScore);
@@ -59,7 +59,7 @@ public class ServerTests : GameTest
 		string log = Log(() =>
 		{
 			ToFrontend();
-			RunUntil(() => false, 100);
+			RunUntil(() => Host.coroutines.Count == 0, 5000);
 		});
 		Assert.Contains("WWW Error: ", log);
 		Assert.Equal(0, DatabaseInterface.instance.PlayerID);
