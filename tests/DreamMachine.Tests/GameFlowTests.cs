@@ -124,10 +124,7 @@ public class GameFlowTests : GameTest
 
 		// Again, held for a second on the way: slower, so only the base points
 		GameMaster.instance.ReloadCurrentScene();
-		Step();
-		Assert.True(RunUntil(() => Find<UILevelIntroController>().TheCanvasGroup.alpha >= 1.0f, 60));
-		Find<UILevelIntroController>().StartLevel();
-		PlayerScript robot = Find<PlayerScript>();
+		PlayerScript robot = PressStart();
 		Assert.True(RunUntil(() => robot.transform.position.x > 1.0f));
 		Host.SetTouches(new Touch { position = new Vector2(10, 10), phase = TouchPhase.Began });
 		Step();

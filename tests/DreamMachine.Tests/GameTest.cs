@@ -59,6 +59,12 @@ public abstract class GameTest : IDisposable
 	{
 		Boot();
 		GameMaster.instance.StartGame(scene);
+		return PressStart();
+	}
+
+	// The loaded level's intro: start, once it has faded in
+	protected static PlayerScript PressStart()
+	{
 		Step();
 		Assert.True(Scenes.RunUntil(() => Find<UILevelIntroController>().TheCanvasGroup.alpha >= 1.0f, 60));
 		Find<UILevelIntroController>().StartLevel();

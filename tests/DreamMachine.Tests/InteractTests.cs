@@ -24,11 +24,14 @@ public class InteractTests : GameTest
 		return io;
 	}
 
-	static ActionLevelObject Action(ActionLevelObject.ActionType type)
+	// The one action the object drives
+	static ActionLevelObject Action(InteractLevelObject io, ActionLevelObject.ActionType type, float animScale)
 	{
 		ActionLevelObject action = TriggerTests.Door(null, 1.0f);
 		action.Type = type;
 		action.Loops = false;
+		action.AnimScale = animScale;
+		io.ActionObjects = new ActionLevelObject[] { action };
 		return action;
 	}
 
@@ -48,9 +51,8 @@ public class InteractTests : GameTest
 	public void RotatableTurnsItsActionThenSnapsAndSettles()
 	{
 		InteractLevelObject io = Interactable(InteractLevelObject.MovableType.Rotatable, Vector3.up, 0.0f);
-		ActionLevelObject turntable = Action(ActionLevelObject.ActionType.Rotatable);
+		ActionLevelObject turntable = Action(io, ActionLevelObject.ActionType.Rotatable, 1.0f);
 		turntable.RotationAxis = Vector3.up;
-		io.ActionObjects = new ActionLevelObject[] { turntable };
 		Step();
 
 		Vector2 centre = Camera.main.WorldToScreenPoint(io.transform.position);
@@ -75,9 +77,7 @@ public class InteractTests : GameTest
 	public void LeverStopsAtItsActionsLimitAndCompletes()
 	{
 		InteractLevelObject io = Interactable(InteractLevelObject.MovableType.Lever, Vector3.right, 90.0f);
-		ActionLevelObject door = Action(ActionLevelObject.ActionType.Anim);
-		door.AnimScale = 0.5f;
-		io.ActionObjects = new ActionLevelObject[] { door };
+		ActionLevelObject door = Action(io, ActionLevelObject.ActionType.Anim, 0.5f);
 		io.SnapRotation = 45.0f;
 		Drag(io, new Vector2(400, 300), new Vector2(10, 0), 8);
 		Step(30);
@@ -109,9 +109,7 @@ public class InteractTests : GameTest
 	public void PumpStrokesCountAndAddUpOnItsAction()
 	{
 		InteractLevelObject io = Interactable(InteractLevelObject.MovableType.Pump, Vector3.right, 90.0f);
-		ActionLevelObject tank = Action(ActionLevelObject.ActionType.Anim);
-		tank.AnimScale = 8.0f;
-		io.ActionObjects = new ActionLevelObject[] { tank };
+		ActionLevelObject tank = Action(io, ActionLevelObject.ActionType.Anim, 8.0f);
 		for (int stroke = 1; stroke <= 2; stroke++)
 		{
 			// Up to the top counts a stroke, then back down

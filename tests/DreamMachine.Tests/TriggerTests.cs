@@ -146,10 +146,7 @@ public class TriggerTests : GameTest
 		Assert.True(RunUntil(() => Application.loadedLevel == 4));
 		Assert.True(robot.transform.position.x < 3.0f);
 
-		Step();
-		Assert.True(RunUntil(() => Find<UILevelIntroController>().TheCanvasGroup.alpha >= 1.0f, 60));
-		Find<UILevelIntroController>().StartLevel();
-		robot = Find<PlayerScript>();
+		robot = PressStart();
 		Assert.True(RunUntil(() => GameObject.Find("ResultsScreen(Clone)") != null));
 		Assert.Equal(lift.transform, robot.transform.parent);
 		Assert.Equal(PlayerScript.State.WaitingForMagnet, robot.PlayerState);
