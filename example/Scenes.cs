@@ -217,16 +217,14 @@ public static class Scenes
 	public static GameObject Level(params Vector3[] path)
 	{
 		GameObject level = LevelRoot();
-		Block(Vector3.zero, level.transform);
-		for (int i = 0; i < path.Length; i++)
+		LevelObject block = Block(Vector3.zero, level.transform);
+		foreach (Vector3 corner in path)
 		{
-			for (Vector3 p = i == 0 ? Vector3.zero : path[i - 1]; p != path[i]; )
-			{
-				p = Vector3.MoveTowards(p, path[i], 1.0f);
-				Block(p, level.transform).IsExit = i == path.Length - 1 && p == path[i];
-			}
+			while (block.transform.position != corner)
+				block = Block(Vector3.MoveTowards(block.transform.position, corner, 1.0f), level.transform);
 		}
-		Make("ExitDir", level.transform.GetChild(level.transform.childCount - 1), Vector3.up);
+		block.IsExit = true;
+		Make("ExitDir", block.transform, Vector3.up);
 
 		Robot(level.transform, new Vector3(0, 0.5f, 0));
 
