@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GooglePlayGames;
 using UnityEngine;
 using Xunit;
@@ -107,6 +108,24 @@ public class GameFlowTests : GameTest
 		Assert.True(RunUntil(() => robot.PlayerState == PlayerScript.State.WaitingForMagnet));
 		Assert.True(robot.transform.position == new Vector3(2, 0.5f, 2));
 		Assert.True(GameManager.instance.LevelCompleteTime > 0.0f);
+	}
+
+	[Fact]
+	public void ConveyorTurnsTheRobotTheWayItPushes()
+	{
+		ReplaceScene(4, () =>
+		{
+			GameObject level = Scenes.Level(new Vector3(2, 0, 0), new Vector3(2, 0, 2));
+			Scenes.Block(new Vector3(3, 0, 0), level.transform);
+			LevelObject conveyor = level.GetComponentsInChildren<LevelObject>().First(block => block.transform.position == new Vector3(2, 0, 0));
+			conveyor.IsConveyor = true;
+			conveyor.transform.rotation = Quaternion.Euler(0, 180, 0);
+		});
+		PlayerScript robot = StartLevel(4);
+		Assert.True(RunUntil(() => robot.transform.position.z > 0.5f));
+		Assert.True(robot.transform.forward == Vector3.forward);
+		Assert.True(RunUntil(() => robot.PlayerState == PlayerScript.State.WaitingForMagnet || robot.transform.position.z < 0.5f));
+		Assert.True(robot.transform.position == new Vector3(2, 0.5f, 2));
 	}
 
 	[Fact]

@@ -89,6 +89,18 @@ public class InteractTests : GameTest
 	}
 
 	[Fact]
+	public void LeverWithNegativeLimitDrivesItsActionToTheEnd()
+	{
+		InteractLevelObject io = Interactable(InteractLevelObject.MovableType.Lever, Vector3.right, -60.0f);
+		ActionLevelObject door = Action(io, ActionLevelObject.ActionType.Anim, 1.0f);
+		io.SnapRotation = 60.0f;
+		Drag(io, new Vector2(400, 300), new Vector2(-10, 0), 12);
+		Step(30);
+		Assert.Equal(300.0f, io.transform.localRotation.eulerAngles.x, 1);
+		Assert.Equal(1.0f, door.GetComponent<Animation>()["Open"].normalizedTime, 2);
+	}
+
+	[Fact]
 	public void PulleyRescalesItsRopes()
 	{
 		InteractLevelObject io = Interactable(InteractLevelObject.MovableType.Pulley, Vector3.right, 180.0f);

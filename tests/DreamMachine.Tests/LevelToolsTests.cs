@@ -65,13 +65,17 @@ public class LevelToolsTests : GameTest
 	[Fact]
 	public void MovableDragsWithinBoundsAndRotatesWithSnap()
 	{
-		MovableLevelObject slider = null, turner = null;
+		MovableLevelObject slider = null, depthSlider = null, turner = null;
 		LoadStandalone(() =>
 		{
 			Scenes.Rig(Scenes.LevelRoot());
 			slider = Scenes.Add<MovableLevelObject>("Slider", null);
 			slider.AllowMove = new Vector3(2, 0, 0);
 			slider.RotateObject = slider.transform;
+			depthSlider = Scenes.Add<MovableLevelObject>("DepthSlider", null);
+			depthSlider.transform.position = new Vector3(0, 0, 3);
+			depthSlider.AllowMove = new Vector3(0, 0, -1);
+			depthSlider.MoveMapping = 0.01f;
 			turner = Scenes.Add<MovableLevelObject>("Turner", null);
 			turner.MoveType = MovableLevelObject.MovableType.Rotatable;
 			turner.AllowMove = new Vector3(0, 1, 0);
@@ -84,6 +88,12 @@ public class LevelToolsTests : GameTest
 		Assert.Equal(2.4f, slider.transform.localPosition.x, 3);
 		Step();
 		Assert.False(GameManager.instance.IsInteracting());
+
+		// Along z too, the drag stops one step past the limit
+		depthSlider.StartMove(new Vector2(400, 300));
+		for (int i = 1; i <= 6; i++)
+			depthSlider.MoveObject(new Vector2(400 - i * 30, 300));
+		Assert.Equal(1.8f, depthSlider.transform.localPosition.z, 3);
 
 		Vector2 centre = Camera.main.WorldToScreenPoint(turner.transform.position);
 		turner.StartMove(centre + new Vector2(-100, 0));

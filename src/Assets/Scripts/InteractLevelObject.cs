@@ -267,7 +267,7 @@ public class InteractLevelObject : MonoBehaviour
 				if (MaxRotation != 0.0f) {
 					NormalisedMult = 360.0f / Mathf.Abs (MaxRotation);
 					if (MaxRotation < 0)
-						NormalisedMult = -1.0f;
+						NormalisedMult = -NormalisedMult;
 				}
 			
 				bool performActions = true;

@@ -92,7 +92,7 @@ public class MovableLevelObject : MonoBehaviour
                 else if (AllowMove.z != 0)
                 {
                     move = new Vector3(0, 0, move.x * MoveMapping);
-                    doMove = CheckPos(transform.localPosition.z, AllowMove.z, move.x, MaxPos.z);
+                    doMove = CheckPos(transform.localPosition.z, AllowMove.z, move.z, MaxPos.z);
                 }
 
                 if (doMove)

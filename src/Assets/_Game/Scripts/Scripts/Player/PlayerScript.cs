@@ -654,7 +654,7 @@ public class PlayerScript : MonoBehaviour
 							ForwardDir = PotentialDir;
 							
 							//turn
-							float angle = Vector3.Angle(transform.forward, ForwardDir);
+							float angle = Vector3.Angle(transform.forward, ForwardDir) * Mathf.Sign(Vector3.Cross(transform.forward, ForwardDir).y);
 							transform.Rotate (new Vector3(0, angle, 0));
 							
 							validMove = true;
