@@ -21,8 +21,12 @@ public static class Scenes
 		Host.AddScene("Frontend", Frontend);
 		// The game-start level: a straight row to the exit
 		Host.AddScene("Level01", () => Level(new Vector3(3, 0, 0)));
-		// A row that turns left at its end
-		Host.AddScene("Level02", () => Level(new Vector3(2, 0, 0), new Vector3(2, 0, 1), new Vector3(2, 0, 2)));
+		// The other levels: a row that turns left at its end, as many blocks on as the level's number
+		for (int number = 2; number <= (int)GameMaster.CommonDefs.kNumLevels; number++)
+		{
+			Vector3 end = new Vector3(2, 0, number);
+			Host.AddScene("Level" + number.ToString("00"), () => Level(new Vector3(2, 0, 0), end));
+		}
 		Host.AddScene("Credits", Credits);
 	}
 
@@ -98,8 +102,8 @@ public static class Scenes
 			new GameMaster.UpgradeInfo { Points = 60, Type = GameMaster.UpgradeType.kUpgradeShield },
 			new GameMaster.UpgradeInfo { Points = 120, Type = GameMaster.UpgradeType.kUpgradeSpeed },
 		};
-		gm.NumLevels = 2;
-		gm.CreditsLevelIndex = 5;
+		gm.NumLevels = 20;
+		gm.CreditsLevelIndex = 23;
 		gm.LevelupMaterial = Mat("Levelup");
 		gm.MixerSFXGroup = new AudioMixerGroup { name = "SFX" };
 		gm.MixerMusicGroup = new AudioMixerGroup { name = "Music" };
@@ -178,7 +182,10 @@ public static class Scenes
 	// Frontend: the clock picks the level, its handle is turned by touch
 	static void Frontend()
 	{
-		MainCamera(null).transform.position = new Vector3(0, 0, -10);
+		GameObject level = LevelRoot();
+		level.GetComponent<LevelManager>().AllowInGameInputAtStart = true;
+		// The camera rig looks straight at the clock
+		Rig(level, Quaternion.identity, Vector3.zero);
 		GameObject root = Make("Frontend");
 
 		ActionLevelObject clock = Add<ActionLevelObject>("Clock", root.transform);
@@ -209,7 +216,6 @@ public static class Scenes
 		frontend.FrontendGroup = root.AddComponent<CanvasGroup>();
 		frontend.FrontendArrow = Make("Arrow", root.transform);
 
-		Make("LevelManager").AddComponent<LevelManager>().AllowInGameInputAtStart = true;
 		Make("LevelInput").AddComponent<LevelInput>();
 	}
 
@@ -255,9 +261,15 @@ public static class Scenes
 	// The camera rig: an isometric view of the level, with its vignette
 	public static GameManager Rig(GameObject level)
 	{
+		return Rig(level, Quaternion.Euler(30, 45, 0), new Vector3(1.5f, 0, 0.5f));
+	}
+
+	// The camera rig, turned to the view given and looking at the target
+	public static GameManager Rig(GameObject level, Quaternion view, Vector3 target)
+	{
 		GameObject rig = Make("GameManager");
-		rig.transform.rotation = Quaternion.Euler(30, 45, 0);
-		rig.transform.position = new Vector3(1.5f, 0, 0.5f) - rig.transform.forward * 15.0f;
+		rig.transform.rotation = view;
+		rig.transform.position = target - rig.transform.forward * 15.0f;
 		MainCamera(rig.transform);
 		GameObject vignette = Make("Vignette", rig.transform, new Vector3(0, 0, 1));
 		vignette.AddComponent<MeshRenderer>().sharedMaterial = level.GetComponent<LevelManager>().Theme.Shaders.Vignette;

@@ -1,6 +1,8 @@
 // Stand-in for the Facebook SDK (a sign-in service): a local profile logs in, the Graph API answers from it
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -43,7 +45,7 @@ namespace Facebook.Unity
 		internal static void LogIn()
 		{
 			string user = Environment.UserName;
-			CurrentAccessToken = new AccessToken { UserId = ((uint)user.GetHashCode()).ToString(), UserName = user };
+			CurrentAccessToken = new AccessToken { UserId = BitConverter.ToUInt32(SHA256.HashData(Encoding.UTF8.GetBytes(user))).ToString(), UserName = user };
 		}
 		internal static void LogOut() { CurrentAccessToken = null; }
 	}

@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using GooglePlayGames.BasicApi;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -63,7 +65,7 @@ namespace GooglePlayGames.BasicApi
 	{
 		public bool authenticated { get; private set; }
 		public string userName { get { return Environment.UserName; } }
-		public string id { get { return "g" + (uint)Environment.UserName.GetHashCode(); } }
+		public string id { get { return "g" + BitConverter.ToUInt32(SHA256.HashData(Encoding.UTF8.GetBytes(userName))); } }
 		public void Authenticate(Action<bool> callback)
 		{
 			authenticated = true;

@@ -71,6 +71,23 @@ public class GameFlowTests : GameTest
 	}
 
 	[Fact]
+	public void EverySavableLevelLoadsALevelNamedInTheLanguageFile()
+	{
+		Boot();
+		foreach (GameMaster.LevelInfo info in GameMaster.instance.SavableLevels)
+		{
+			string log = Log(() =>
+			{
+				GameMaster.instance.StartGame(info.Index);
+				Step(2);
+			});
+			Assert.NotNull(Find<PlayerScript>());
+			Assert.Equal(info.Name, Find<UILevelIntroController>().LevelName.text);
+			Assert.DoesNotContain("no text for the key", log);
+		}
+	}
+
+	[Fact]
 	public void IntroShowsLevelAndFreezesTimeUntilStart()
 	{
 		PlayerPrefs.SetFloat("The first machine_Time", 75.0f);

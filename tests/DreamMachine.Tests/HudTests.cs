@@ -61,6 +61,8 @@ public class HudTests : GameTest
 		Step();
 		Assert.Equal(4, Application.loadedLevel);
 		// The last level goes back to the frontend
+		GameMaster.instance.StartGame(22);
+		Step();
 		GameObject.Find("InGameHUD(Clone)").GetComponent<UIController>().LoadNextLevel();
 		Step();
 		Assert.Equal(2, Application.loadedLevel);

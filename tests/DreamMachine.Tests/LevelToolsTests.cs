@@ -59,7 +59,7 @@ public class LevelToolsTests : GameTest
 		sub.SubLevelToLoad = "Credits";
 		sub.LoadSubLevel();
 		Step();
-		Assert.Equal(5, Application.loadedLevel);
+		Assert.Equal(23, Application.loadedLevel);
 	}
 
 	[Fact]

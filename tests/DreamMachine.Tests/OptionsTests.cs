@@ -80,7 +80,7 @@ public class OptionsTests : GameTest
 
 		options.Credits();
 		Step();
-		Assert.Equal(5, Application.loadedLevel);
+		Assert.Equal(23, Application.loadedLevel);
 	}
 
 	[Fact]
@@ -89,7 +89,7 @@ public class OptionsTests : GameTest
 		foreach (int score in new[] { 9999, 10000 })
 		{
 			PlayerPrefs.SetInt("PlayerScore", score);
-			ReplaceScene(5, () =>
+			ReplaceScene(23, () =>
 			{
 				UICreditsController credits = Scenes.Add<UICreditsController>("Credits", null);
 				credits.Cred01 = Scenes.Label("Cred01", credits.transform);

@@ -108,6 +108,6 @@ public class SequenceTests : GameTest
 		Assert.NotNull(GameObject.Find("ResultsScreen(Clone)"));
 		sequence.LoadNextLevel();
 		Step();
-		Assert.Equal(2, Application.loadedLevel);
+		Assert.Equal(5, Application.loadedLevel);
 	}
 }
