@@ -231,7 +231,8 @@ public class GameMaster : MonoBehaviour
 			Debug.Log ("Level Index loaded: " + levelIndex);
 
 			// get the savable level index
-			if(CurrentLevelSaveIndex != levelIndex)
+			// (skipped only when the saved entry is this level's own)
+			if(CurrentLevelSaveIndex != levelIndex || SavableLevels[CurrentLevelSaveIndex].Index != levelIndex)
 			{
 				// Now find the saved level data
 				CurrentLevelSaveIndex = -1;

@@ -30,6 +30,7 @@ public class GameManager : MonoBehaviour
 	float CameraTransitionDuration = 2.5f;
 	Vector3 CamVel = Vector3.zero;
 	Vector3 TargetCameraPos;
+	Coroutine CameraMove;
 
 	AudioSource EditorMusic;
 
@@ -121,7 +122,9 @@ public class GameManager : MonoBehaviour
 
 			TargetCameraPos = CurrentCameraTarget.position + -StartCameraDir * CameraDist;
 
-			StartCoroutine( CameraTransition() );
+			if ( CameraMove != null )
+				StopCoroutine( CameraMove );
+			CameraMove = StartCoroutine( CameraTransition() );
 		}
 	}
 
@@ -131,7 +134,9 @@ public class GameManager : MonoBehaviour
 
 		TargetCameraPos = transform.position + offset;	
 
-		StartCoroutine( CameraTransition() );
+		if ( CameraMove != null )
+			StopCoroutine( CameraMove );
+		CameraMove = StartCoroutine( CameraTransition() );
 	}
 
 	void Awake()

@@ -144,6 +144,12 @@ namespace UnityEngine
 				Host.coroutines.Add(co);
 			return co;
 		}
+
+		public void StopCoroutine(Coroutine routine)
+		{
+			routine.done = true;
+			Host.coroutines.Remove(routine);
+		}
 	}
 
 	public class YieldInstruction { }

@@ -92,6 +92,8 @@ public class GameFlowTests : GameTest
 	{
 		PlayerPrefs.SetFloat("The first machine_Time", 75.0f);
 		PlayerPrefs.SetInt("PlayerScore", 12);
+		// Last played: save index 4, a number that is also this level's scene index
+		PlayerPrefs.SetInt("LastSaveLevelIndex", 4);
 		Boot();
 		GameMaster.instance.StartGame(4);
 		Step(2);

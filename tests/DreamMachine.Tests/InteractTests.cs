@@ -79,6 +79,7 @@ public class InteractTests : GameTest
 		InteractLevelObject io = Interactable(InteractLevelObject.MovableType.Lever, Vector3.right, 90.0f);
 		ActionLevelObject door = Action(io, ActionLevelObject.ActionType.Anim, 0.5f);
 		io.SnapRotation = 45.0f;
+		io.SFXTurnHandle = null; // no handle sound
 		Drag(io, new Vector2(400, 300), new Vector2(10, 0), 8);
 		Step(30);
 		Assert.Equal(45.0f, io.transform.localRotation.eulerAngles.x, 1);

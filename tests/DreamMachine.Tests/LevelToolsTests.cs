@@ -69,9 +69,9 @@ public class LevelToolsTests : GameTest
 		LoadStandalone(() =>
 		{
 			Scenes.Rig(Scenes.LevelRoot());
-			slider = Scenes.Add<MovableLevelObject>("Slider", null);
+			// On a rail away from the origin, with nothing to rotate
+			slider = Scenes.Add<MovableLevelObject>("Slider", Scenes.Make("Rail", null, new Vector3(5, 0, 0)).transform);
 			slider.AllowMove = new Vector3(2, 0, 0);
-			slider.RotateObject = slider.transform;
 			depthSlider = Scenes.Add<MovableLevelObject>("DepthSlider", null);
 			depthSlider.transform.position = new Vector3(0, 0, 3);
 			depthSlider.AllowMove = new Vector3(0, 0, -1);

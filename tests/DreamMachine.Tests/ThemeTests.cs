@@ -33,7 +33,7 @@ public class ThemeTests : GameTest
 		Assert.Equal(theme.VignettePower, GameManager.instance.Vignette.GetComponent<MeshRenderer>().sharedMaterial.GetFloat("_VignettePower"));
 
 		float t = Time.time;
-		Assert.Equal(-t, shaders.ConveyorMaterial.GetTextureOffset("_MainTex").x, 4);
+		Assert.Equal(1.0f - t, shaders.ConveyorMaterial.GetTextureOffset("_MainTex").x, 4);
 		Assert.Equal(Mathf.PingPong(t, 1.0f), shaders.DamageMaterial.GetColor("_Ambient").r, 4);
 		Assert.Equal(Mathf.PingPong(t, 2.0f) / 2.0f, shaders.InteractiveMaterial.GetColor("_Ambient").g, 4);
 	}

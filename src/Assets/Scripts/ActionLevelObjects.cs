@@ -48,7 +48,8 @@ public class ActionLevelObject : MonoBehaviour {
 					animation.clip = animation.GetClip (Animations [0]);
 				}
 			}
-			animation.playAutomatically = false;
+			if (animation)
+				animation.playAutomatically = false;
 		}
 		StartRotation = transform.localRotation.eulerAngles;
 		if (AutoStart) {

@@ -18,7 +18,7 @@ public class DatabaseInterface : MonoBehaviour {
 	public string DBMessage;
 
 	// The game server's log on script
-	public string ServerURL = "http://www.gameserver.example/php/DreamMachine.php";
+	public string ServerURL = "https://www.gameserver.example/php/DreamMachine.php";
 
 	public static DatabaseInterface instance {
 		get; private set;

@@ -190,10 +190,12 @@ public class InteractLevelObject : MonoBehaviour
 				CurrAngle += AngVelocity;
 
 				float AvgVelocity = Mathf.Abs((AngVelocity + PrevVelocity) * 0.5f);
-				if (AvgVelocity > 0.0f) {
-					SFXTurnHandle.PlaySound ();
-				} else {
-					SFXTurnHandle.StopSound ();
+				if (SFXTurnHandle) {
+					if (AvgVelocity > 0.0f) {
+						SFXTurnHandle.PlaySound ();
+					} else {
+						SFXTurnHandle.StopSound ();
+					}
 				}
 				if (AvgVelocity > SFXTurnLoopMinSpeed) {
 					LoopSFX.UnPause ();
@@ -329,14 +331,16 @@ public class InteractLevelObject : MonoBehaviour
 
 				if (HasCompleted) {
 					LoopSFX.Stop ();
-					SFXTurnHandle.StopSound ();
+					if (SFXTurnHandle)
+						SFXTurnHandle.StopSound ();
 				}
 
 				PrevVelocity = AngVelocity;
 			}
 		} else {
 			LoopSFX.Pause ();
-			SFXTurnHandle.StopSound ();
+			if (SFXTurnHandle)
+				SFXTurnHandle.StopSound ();
 		}
 	}
 
@@ -393,6 +397,14 @@ public class InteractLevelObject : MonoBehaviour
 
 		AngVelocity = currRawAngDegree - lastRawAngDegree;
 
+		if (AngVelocity > 180.0f) {
+			currRawAngDegree -= 360.0f;
+			AngVelocity = currRawAngDegree - lastRawAngDegree;
+		} else if (AngVelocity < -180.0f) {
+			lastRawAngDegree -= 360.0f;
+			AngVelocity = currRawAngDegree - lastRawAngDegree;
+		}
+
 		// Also take into account the distance of the line from the center
 		Vector3 deltaForce = position - centrePos;
 		float distPressed = deltaForce.magnitude;
@@ -413,14 +425,6 @@ public class InteractLevelObject : MonoBehaviour
 			// we are from the centre
 			float dragDiff = Vector3.Dot (deltaForce, VelocityDir);
 			AngVelocity += dragDiff * DragVelocityMult * LastVelocity * (1.0f / AspectAdj);
-		}
-
-		if (AngVelocity > 180.0f) {
-			currRawAngDegree -= 360.0f;
-			AngVelocity = currRawAngDegree - lastRawAngDegree;
-		} else if (AngVelocity < -180.0f) {
-			lastRawAngDegree -= 360.0f;
-			AngVelocity = currRawAngDegree - lastRawAngDegree;
 		}
 
 		IsSettling = false;

@@ -52,6 +52,10 @@ public class ShaderDefinitions : MonoBehaviour
 		{
 			ConveyorOffset.x -= 1.0f;
 		}
+		else if(ConveyorOffset.x < 0.0f)
+		{
+			ConveyorOffset.x += 1.0f;
+		}
 
 		ConveyorMaterial.SetTextureOffset("_MainTex",ConveyorOffset);
 	}

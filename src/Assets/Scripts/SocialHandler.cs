@@ -44,6 +44,7 @@ public class SocialHandler : MonoBehaviour
 				{
 					GameMaster.instance.AwardForPosting();
 				}
+				TwitterShareCheck = false;
 			}
 			else if(ShareResult == TwitterPost.TwitterReturn.Cancelled)
 			{
@@ -103,8 +104,10 @@ public class SocialHandler : MonoBehaviour
 					}
 					else
 					{
-						// Get our the email address
-						FBUserEmail = graphResult.ResultDictionary["email"] as string ;
+						// Get our the email address, if the user has granted it
+						object email;
+						if (graphResult.ResultDictionary.TryGetValue("email", out email))
+							FBUserEmail = email as string ;
 						Debug.Log("FB Email " + FBUserEmail);
 					}
 				}

@@ -71,6 +71,8 @@ public class TriggerLevelObject : MonoBehaviour
 			{
 				if(ActivateCounter >= ActivateTriggerCount)
 				{
+					// Stepped back on: cancel the close countdown
+					CountdownTimer = 0.0f;
 					TurnOn();
 				}
 			}		

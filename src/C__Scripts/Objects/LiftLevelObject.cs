@@ -48,7 +48,7 @@ public class LiftLevelObject : MonoBehaviour
 
         if (playerTriggered && Returning)
         {
-            ReturnTimer = ReturnTime + MoveSpeed;
+            ReturnTimer = ReturnTime + 1.0f / MoveSpeed;
         }
 
         ++TriggeredCount;

@@ -115,7 +115,8 @@ public class MovableLevelObject : MonoBehaviour
     {
         IsMoving = false;
         IsSettling = true;
-        StartEuler = RotateObject.localRotation.eulerAngles;
+        if (RotateObject)
+            StartEuler = RotateObject.localRotation.eulerAngles;
     }
 
     bool CheckPos(float pos, float allow, float delta, float max)
@@ -132,7 +133,7 @@ public class MovableLevelObject : MonoBehaviour
     
     void Start()
     {
-        OriginalPos = transform.position;
+        OriginalPos = transform.localPosition;
         MaxPos = OriginalPos + AllowMove;
     }
     
@@ -165,7 +166,7 @@ public class MovableLevelObject : MonoBehaviour
                 if (Mathf.Abs(change) > 1.0f)
                     change *= SettlingSpeed * Time.deltaTime;
 
-                if (change == 0.0f)
+                if (Mathf.Abs(change) < 0.01f)
                 {
                     Settle();
                 }

@@ -202,7 +202,7 @@ public class PlayerScript : MonoBehaviour
 			start = end + PotentialDir * (1 - Moving);
 			if (IsNewPositionValid(start, true))
 			{
-				ForwardDir = transform.forward;
+				ForwardDir = PotentialDir;
 				
 				Moving = 1f - Moving;
 				{
@@ -1119,6 +1119,9 @@ public class PlayerScript : MonoBehaviour
 			ForwardDir = transform.forward;
 			PlayerObj.forward = ForwardDir;
 			yield return new WaitForSeconds(timer);
+			// Killed while waiting: stay dead
+			if (PlayerState == State.Dead)
+				yield break;
 			TargetPos = transform.position;
 			TrueTargetPos = TargetPos;
 			PlayerState = State.Walking;
