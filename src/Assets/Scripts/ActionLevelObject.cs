@@ -232,7 +232,7 @@ public class ActionLevelObject : MonoBehaviour {
 			if (FrontendHandler) {
 				float maxProg = 1.0f;
 				if (SaveLoad.instance) {
-					maxProg = SaveLoad.instance.LevelsCompleted / 20.0f;
+					maxProg = SaveLoad.instance.LevelsCompleted / (float)GameMaster.CommonDefs.kNumLevels;
 				}
 				if (a > maxProg)
 					return true;

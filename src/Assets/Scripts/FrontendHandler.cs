@@ -38,7 +38,7 @@ public class FrontendHandler : MonoBehaviour
 		// Calculate during
 		if (GameMaster.instance)
 		{
-			progress = (float)GameMaster.instance.GetCurrentLevelIndex() / 20.0f;
+			progress = GameMaster.instance.GetCurrentLevelIndex() / (float)GameMaster.CommonDefs.kNumLevels;
 		}
 
 		// Clamp 
@@ -141,7 +141,7 @@ public class FrontendHandler : MonoBehaviour
 	{
 		FrontendArrow.SetActive( false );
 
-		float TotalLevels = (float)20;
+		float TotalLevels = (float)GameMaster.CommonDefs.kNumLevels;
 		float ShowersCount = 4;
 		float Div = TotalLevels / ShowersCount;
 

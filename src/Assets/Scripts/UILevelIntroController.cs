@@ -87,7 +87,7 @@ public class UILevelIntroController : MonoBehaviour
 			int levelIndex = GameMaster.instance.GetCurrentLevelIndex() + 1;
 			
 			float numChapters = 4.0f;
-			float partPerChapter = 20.0f / numChapters;
+			float partPerChapter = (float)GameMaster.CommonDefs.kNumLevels / numChapters;
 			
 			int chapterNumber = Mathf.CeilToInt((float)levelIndex / partPerChapter);
 			
