@@ -222,7 +222,7 @@ public class GameMaster : MonoBehaviour
 		{
 
 			// Create the acutal game HUD for the level
-			InGameHUD = Instantiate(InGameHUDPrefab) as Transform;
+			InGameHUD = Instantiate(InGameHUDPrefab);
 			HUDController = InGameHUD.GetComponentInChildren<UIController>();
 
 			// update which level we are currently in
@@ -378,7 +378,7 @@ public class GameMaster : MonoBehaviour
 			if(CurrentUpgrade > 0)
 			{
 				// The bonus is based on the current upgrade
-				float awardAmount = (float)Upgrades[CurrentUpgrade -1].Points * PostBonusPct; 
+				float awardAmount = Upgrades[CurrentUpgrade -1].Points * PostBonusPct; 
 				return Mathf.CeilToInt(awardAmount);
 			}
 		}
@@ -458,7 +458,7 @@ public class GameMaster : MonoBehaviour
 
 		int scoreDelta = nextUpgradeTotal - currentUpgradeTotal;
 		if(scoreDelta > 0)
-			levelAmount = 1.0f - (float)(nextUpgradeTotal - totalScore) / (float)scoreDelta; 
+			levelAmount = 1.0f - (float)(nextUpgradeTotal - totalScore) / scoreDelta; 
 
 		LevelupMaterial.SetFloat("_LevelupAmount", levelAmount);
 	}
@@ -623,7 +623,7 @@ public class GameMaster : MonoBehaviour
 			
 			// Freeze time!
 			Time.timeScale = 0.0f;
-			PauseMenu = Instantiate(PauseMenuPrefab) as Transform;
+			PauseMenu = Instantiate(PauseMenuPrefab);
 			PauseMenu.gameObject.SetActive(true);
 			
 			// Stop ingame buttons from being pressed
@@ -665,7 +665,7 @@ public class GameMaster : MonoBehaviour
 		if(ResultsScreen == null)
 		{		
 			Debug.Log ("Show Results screen...");
-			ResultsScreen = Instantiate(ResultsScreenPrefab) as Transform;
+			ResultsScreen = Instantiate(ResultsScreenPrefab);
 			ResultsScreen.gameObject.SetActive(true);
 			
 			// Stop ingame buttons from being pressed
@@ -699,7 +699,7 @@ public class GameMaster : MonoBehaviour
 		if(OptionsScreen == null)
 		{	
 			Debug.Log ("Show Options screen...");
-			OptionsScreen = Instantiate(OptionsScreenPrefab) as Transform;
+			OptionsScreen = Instantiate(OptionsScreenPrefab);
 			OptionsScreen.gameObject.SetActive(true);
 			
 			// Stop frontend buttons from being pressed
@@ -742,7 +742,7 @@ public class GameMaster : MonoBehaviour
 			if(CurrentLevelSaveIndex != -1)
 			{
 				// Only show it in a savable level
-				IntroScreen = Instantiate(IntroScreenPrefab) as Transform;
+				IntroScreen = Instantiate(IntroScreenPrefab);
 				IntroScreen.gameObject.SetActive(true);
 			}		
 			// Stop frontend buttons from being pressed
@@ -783,7 +783,7 @@ public class GameMaster : MonoBehaviour
 		if(UpgradeScreen == null)
 		{	
 			Debug.Log("Show Upgrade screen");
-			UpgradeScreen = Instantiate(UpgradeScreenPrefab) as Transform;
+			UpgradeScreen = Instantiate(UpgradeScreenPrefab);
 			UpgradeScreen.gameObject.SetActive(true);
 
 			// mark that we have seen the upgrade
@@ -826,7 +826,7 @@ public class GameMaster : MonoBehaviour
 		if(InfoText == null)
 		{	
 			Debug.Log ("Show info text...");
-			InfoText = Instantiate(InfoTextPrefab) as Transform;
+			InfoText = Instantiate(InfoTextPrefab);
 			InfoText.gameObject.SetActive(true);
 			
 			// Look for the text mesh to set the text
@@ -865,7 +865,7 @@ public class GameMaster : MonoBehaviour
 		if(GDMessageScreen == null)
 		{	
 			Debug.Log ("Show GDMessage screen...");
-			GDMessageScreen = Instantiate(GDMessagePrefab) as Transform;
+			GDMessageScreen = Instantiate(GDMessagePrefab);
 			GDMessageScreen.gameObject.SetActive(true);
 			
 			// Stop frontend buttons from being pressed

@@ -22,7 +22,7 @@ public class HelperFunctions : MonoBehaviour
 	public static AudioSource CreateAudioSource(GameObject gameObj, MixerGroup group)
 	{
 		// Load in the sound effects for more responsive sound
-		AudioSource audioSource = gameObj.AddComponent<AudioSource>() as AudioSource;
+		AudioSource audioSource = gameObj.AddComponent<AudioSource>();
 
 		if(GameMaster.instance)
 		{
@@ -79,7 +79,7 @@ public class HelperFunctions : MonoBehaviour
 		if( time < maxTime)
 		{
 			// maxScore should always multiply by over 1 time ratio
-			float timeScore = ((1.0f - (time/(float)maxTime)) * maxScore);
+			float timeScore = ((1.0f - (time/maxTime)) * maxScore);
 			return Mathf.FloorToInt(timeScore);
 		}
 		return 0;

@@ -151,7 +151,7 @@ public class FrontendHandler : MonoBehaviour
 			Level = (int)TotalLevels;
 		}
 
-		int Chapter = Mathf.CeilToInt( (float)Level / Div );
+		int Chapter = Mathf.CeilToInt( Level / Div );
 		if ( Chapter > ShowersCount )
 		{
 			Chapter = (int)ShowersCount;

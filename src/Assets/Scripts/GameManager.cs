@@ -201,8 +201,7 @@ public class GameManager : MonoBehaviour
 	{
 		if ( CurrentInteractingObj )
 		{
-			InteractLevelObject info = CurrentInteractingObj.GetComponent<InteractLevelObject>();
-			return info;
+			return CurrentInteractingObj.GetComponent<InteractLevelObject>();
 		}
 
 		return null;
@@ -266,8 +265,7 @@ public class GameManager : MonoBehaviour
 	{
 		if ( FlyingMagnet )
 		{
-			FlyingMagnet _FlyingMagnet = FlyingMagnet.GetComponent<FlyingMagnet>();
-			return _FlyingMagnet.DropOffWithFlyingMagnet( player );
+			return FlyingMagnet.GetComponent<FlyingMagnet>().DropOffWithFlyingMagnet( player );
 		}
 		return false;
 	}
@@ -276,8 +274,7 @@ public class GameManager : MonoBehaviour
 	{
 		if ( FlyingMagnet )
 		{
-			FlyingMagnet _FlyingMagnet = FlyingMagnet.GetComponent<FlyingMagnet>();
-			_FlyingMagnet.ExitWithFlyingMagnet( player );
+			FlyingMagnet.GetComponent<FlyingMagnet>().ExitWithFlyingMagnet( player );
 		}
 	}
 

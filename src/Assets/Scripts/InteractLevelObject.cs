@@ -180,12 +180,10 @@ public class InteractLevelObject : MonoBehaviour
 
 				float lastAngle = CurrAngle;
 
-				float ContrainedMaxVelocity = MaxAngVelocity;
-
-				if (AngVelocity > ContrainedMaxVelocity)
-					AngVelocity = ContrainedMaxVelocity;
-				else if (AngVelocity < -ContrainedMaxVelocity)
-					AngVelocity = -ContrainedMaxVelocity;
+				if (AngVelocity > MaxAngVelocity)
+					AngVelocity = MaxAngVelocity;
+				else if (AngVelocity < -MaxAngVelocity)
+					AngVelocity = -MaxAngVelocity;
 
 				CurrAngle += AngVelocity;
 

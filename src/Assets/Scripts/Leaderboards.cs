@@ -39,8 +39,7 @@ public class Leaderboards : MonoBehaviour {
 	}
 
     public void SubmitScore (int score) {
-        long s = score;
-        Social.ReportScore (s, LeaderboardName, (bool success) => {
+        Social.ReportScore (score, LeaderboardName, (bool success) => {
             Debug.Log(success ? "Reported score successfully" : "Failed to report score");
         });
     }

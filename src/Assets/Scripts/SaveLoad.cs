@@ -115,7 +115,6 @@ public class SaveLoad : MonoBehaviour
 
 	public float SaveLevelTime(float levelCompleteTime,int saveIndex)
 	{	
-		float Time = 0.0f;
 		if(saveIndex >= BestTimes.Count)
 		{
 			Debug.LogWarning("Invalid level Index for saving the time");
@@ -132,14 +131,13 @@ public class SaveLoad : MonoBehaviour
 		Debug.Log("Save level complete index: " + LevelsCompleted);
 
 		float lastTime = BestTimes[saveIndex];			// store the last time result
-		Time = lastTime;
 
 		if(levelCompleteTime < BestTimes[saveIndex] || BestTimes[saveIndex] == 0.0f)
 		{
 			BestTimes[saveIndex] = levelCompleteTime;
 			SaveGameData();
 		}
-		return Time;
+		return lastTime;
 	}
 
 	public void AddPoints(int points)

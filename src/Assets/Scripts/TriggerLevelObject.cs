@@ -41,9 +41,7 @@ public class TriggerLevelObject : MonoBehaviour
 	public void CharacterReached(PlayerScript player)
 	{
 		//We need to make sure the player is in line vector-wise with the button as well
-		bool step2 = IsOnButton(player);
-
-		if(step2)
+		if(IsOnButton(player))
 		{
 			CharacterReachCounter+= 1;
 			ActivateCounter+= 1;
@@ -85,9 +83,7 @@ public class TriggerLevelObject : MonoBehaviour
 	public void CharacterRemoved(PlayerScript player)
 	{
 		//We need to make sure the player is in line vector-wise with the button as well		
-		bool step2 = IsOnButton(player);
-
-		if(step2)
+		if(IsOnButton(player))
 		{
 			CharacterReachCounter-= 1;
 			

@@ -89,7 +89,7 @@ public class UILevelIntroController : MonoBehaviour
 			float numChapters = 4.0f;
 			float partPerChapter = (float)GameMaster.CommonDefs.kNumLevels / numChapters;
 			
-			int chapterNumber = Mathf.CeilToInt((float)levelIndex / partPerChapter);
+			int chapterNumber = Mathf.CeilToInt(levelIndex / partPerChapter);
 			
 			if(chapterNumber > numChapters)
 			{
@@ -98,7 +98,7 @@ public class UILevelIntroController : MonoBehaviour
 		
 			Chapter.text = LanguageManager.Instance.GetTextValue("FE.CHAPTER") + " " + chapterNumber;
 			
-			float chapter = (float)levelIndex % partPerChapter;
+			float chapter = levelIndex % partPerChapter;
 			
 			int chapterInCurentChapter = (int)chapter;
 			
