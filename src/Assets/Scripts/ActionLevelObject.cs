@@ -227,21 +227,21 @@ public class ActionLevelObject : MonoBehaviour {
 			return true;
 		
 		if (!Loops) {
-			float a = value * (1.0f / AnimScale);
+			float progress = value * (1.0f / AnimScale);
 
 			if (FrontendHandler) {
 				float maxProg = 1.0f;
 				if (SaveLoad.instance) {
 					maxProg = SaveLoad.instance.LevelsCompleted / (float)GameMaster.CommonDefs.kNumLevels;
 				}
-				if (a > maxProg)
+				if (progress > maxProg)
 					return true;
-				if (a < 0.0f)
+				if (progress < 0.0f)
 					return true;
 			} else {
-				if (a > 1.0f)
+				if (progress > 1.0f)
 					return true;
-				if (a < 0.0f)
+				if (progress < 0.0f)
 					return true;
 			}
 		}
@@ -254,18 +254,18 @@ public class ActionLevelObject : MonoBehaviour {
 			if (animation) {
 				if (AnimSegments > 1.0f) {
 					AnimationState state = animation [animation.clip.name];
-					bool isRunning = !animation.IsPlaying (animation.clip.name);
+					bool hasStopped = !animation.IsPlaying (animation.clip.name);
 					
 					float now = state.normalizedTime;
 					bool reachedEnd = false;
 					if (Reverse) {
-						if (now <= NextSegmentAnim || isRunning) {
+						if (now <= NextSegmentAnim || hasStopped) {
 							AnimSegmentProgression = NextSegmentAnim;
 							state.normalizedTime = NextSegmentAnim;
 							reachedEnd = true;
 						}
 					} else {
-						if (now >= NextSegmentAnim || isRunning) {
+						if (now >= NextSegmentAnim || hasStopped) {
 							AnimSegmentProgression = NextSegmentAnim;
 							state.normalizedTime = NextSegmentAnim;
 							reachedEnd = true;

@@ -58,8 +58,8 @@ public class DatabaseInterface : MonoBehaviour {
 		}
 
 
-		string usePort = ServerURL + "?command=LogOn"+uploadDataPara;
-		WWW www = new WWW (usePort);
+		string logOnURL = ServerURL + "?command=LogOn"+uploadDataPara;
+		WWW www = new WWW (logOnURL);
 		StartCoroutine(WaitForLogOn(www));
 	}
 

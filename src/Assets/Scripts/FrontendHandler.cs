@@ -142,8 +142,8 @@ public class FrontendHandler : MonoBehaviour
 		FrontendArrow.SetActive( false );
 
 		float TotalLevels = (float)GameMaster.CommonDefs.kNumLevels;
-		float ShowersCount = 4;
-		float Div = TotalLevels / ShowersCount;
+		float ChapterCount = 4;
+		float LevelsPerChapter = TotalLevels / ChapterCount;
 
 		int Level = Mathf.RoundToInt( value * TotalLevels ) + 1;
 		if ( Level > TotalLevels )
@@ -151,10 +151,10 @@ public class FrontendHandler : MonoBehaviour
 			Level = (int)TotalLevels;
 		}
 
-		int Chapter = Mathf.CeilToInt( Level / Div );
-		if ( Chapter > ShowersCount )
+		int Chapter = Mathf.CeilToInt( Level / LevelsPerChapter );
+		if ( Chapter > ChapterCount )
 		{
-			Chapter = (int)ShowersCount;
+			Chapter = (int)ChapterCount;
 		}
 
 		if ( Level != CurrentLevel )

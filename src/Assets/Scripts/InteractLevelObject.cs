@@ -307,16 +307,16 @@ public class InteractLevelObject : MonoBehaviour
 						float moveAmount = AngVelocity / maxRotAmount;
 						transform.Translate (new Vector3 (0, -moveAmount, 0));
 
-						float src_BarLength = NormaliseAng * (MaxRopeLength - MinRopeLength);
+						float pulledLength = NormaliseAng * (MaxRopeLength - MinRopeLength);
 						if (Rope1) {
 							Vector3 ropeScale = Rope1.transform.localScale;
 							Rope1.transform.Translate (new Vector3 (0, moveAmount * 0.5f, 0));
-							Rope1.transform.localScale = new Vector3 (ropeScale.x, MaxRopeLength - src_BarLength, ropeScale.z);
+							Rope1.transform.localScale = new Vector3 (ropeScale.x, MaxRopeLength - pulledLength, ropeScale.z);
 						}
 						if (Rope2) {
 							Vector3 ropeScale = Rope2.transform.localScale;
 							Rope2.transform.Translate (new Vector3 (0, -moveAmount * 0.5f, 0));
-							Rope2.transform.localScale = new Vector3 (ropeScale.x, MinRopeLength + src_BarLength, ropeScale.z);
+							Rope2.transform.localScale = new Vector3 (ropeScale.x, MinRopeLength + pulledLength, ropeScale.z);
 						}
 					}
 				}

@@ -44,9 +44,9 @@ public class MovableLevelObject : MonoBehaviour
         if (MoveType == MovableType.Rotatable)
         {
             Vector3 rotVec = position;
-            Vector3 test = Camera.main.WorldToScreenPoint(RotateObject.position);
-            rotVec.x = position.x - test.x;
-            rotVec.y = position.y - test.y;
+            Vector3 screenPos = Camera.main.WorldToScreenPoint(RotateObject.position);
+            rotVec.x = position.x - screenPos.x;
+            rotVec.y = position.y - screenPos.y;
             
             StartAngle = Mathf.Atan2((rotVec.y), (-rotVec.x)) * Mathf.Rad2Deg;
 
@@ -194,10 +194,10 @@ public class MovableLevelObject : MonoBehaviour
     
     float RotateWithPosition(Vector3 position)
     {
-        Vector3 test = Camera.main.WorldToScreenPoint(RotateObject.position);
+        Vector3 screenPos = Camera.main.WorldToScreenPoint(RotateObject.position);
 
-        position.x -= test.x;
-        position.y -= test.y;
+        position.x -= screenPos.x;
+        position.y -= screenPos.y;
         
         float newAngle = Mathf.Atan2((position.y), (-position.x)) * Mathf.Rad2Deg;
 

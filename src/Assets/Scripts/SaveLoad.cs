@@ -246,40 +246,40 @@ public class SaveLoad : MonoBehaviour
 	private void ApplyAchievements()
 	{
 		GameMaster Game = GameMaster.instance;
-		Leaderboards Life = Leaderboards.instance;
+		Leaderboards Boards = Leaderboards.instance;
 		
-		if(Game && Life)
+		if(Game && Boards)
 		{
 			// Upgrades
 			if(Game.HasUpgradeType(GameMaster.UpgradeType.kUpgradeSpeed))
 			{
-				Life.CompletedAchievement(Leaderboards.AchievementIDs.SpeedUpgrade);
+				Boards.CompletedAchievement(Leaderboards.AchievementIDs.SpeedUpgrade);
 			}
 
 			if(Game.HasUpgradeType(GameMaster.UpgradeType.kUpgradeShield))
 			{
-				Life.CompletedAchievement(Leaderboards.AchievementIDs.ShieldUpgrade);
+				Boards.CompletedAchievement(Leaderboards.AchievementIDs.ShieldUpgrade);
 			}
 			
 			// Chapters Complete
 			if(LevelsCompleted >= 5)
 			{
-				Life.CompletedAchievement(Leaderboards.AchievementIDs.Chapter1);
+				Boards.CompletedAchievement(Leaderboards.AchievementIDs.Chapter1);
 			}
 			
 			if(LevelsCompleted >= 10)
 			{
-				Life.CompletedAchievement(Leaderboards.AchievementIDs.Chapter2);
+				Boards.CompletedAchievement(Leaderboards.AchievementIDs.Chapter2);
 			}
 			
 			if(LevelsCompleted >= 15)
 			{
-				Life.CompletedAchievement(Leaderboards.AchievementIDs.Chapter3);
+				Boards.CompletedAchievement(Leaderboards.AchievementIDs.Chapter3);
 			}
 			
 			if(LevelsCompleted >= 20)
 			{
-				Life.CompletedAchievement(Leaderboards.AchievementIDs.Chapter4);
+				Boards.CompletedAchievement(Leaderboards.AchievementIDs.Chapter4);
 			}
 		}
 	}

@@ -13,8 +13,8 @@ public class UICreditsController : MonoBehaviour
 		//correctly localise all the buttons from tokens
 		foreach(var item in LocaliseText)
 		{
-			string uppercase = LanguageManager.Instance.GetTextValue(item.text);
-			item.text = uppercase.ToUpper();
+			string localised = LanguageManager.Instance.GetTextValue(item.text);
+			item.text = localised.ToUpper();
 		}	
 		
 		if(SaveLoad.instance)

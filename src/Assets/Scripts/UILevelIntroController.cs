@@ -98,16 +98,16 @@ public class UILevelIntroController : MonoBehaviour
 		
 			Chapter.text = LanguageManager.Instance.GetTextValue("FE.CHAPTER") + " " + chapterNumber;
 			
-			float chapter = levelIndex % partPerChapter;
+			float part = levelIndex % partPerChapter;
 			
-			int chapterInCurentChapter = (int)chapter;
+			int partInChapter = (int)part;
 			
-			if(chapterInCurentChapter == 0)
+			if(partInChapter == 0)
 			{
-				chapterInCurentChapter = (int)partPerChapter;
+				partInChapter = (int)partPerChapter;
 			}
 			
-			Part.text = LanguageManager.Instance.GetTextValue("FE.PART") + " " + chapterInCurentChapter;
+			Part.text = LanguageManager.Instance.GetTextValue("FE.PART") + " " + partInChapter;
 			
 			LevelName.text = LanguageManager.Instance.GetTextValue(levelNameStr);
 			

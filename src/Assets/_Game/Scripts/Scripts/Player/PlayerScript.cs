@@ -345,12 +345,12 @@ public class PlayerScript : MonoBehaviour
 				ShadowFadeTimer = 0;
 			}
 			
-			float castShades = ShadowDarkness / 255f;
-			float fadeBegin = ShadowFadeTimer / ShadowFadeTime;
-			float amt = fadeBegin * castShades;
+			float shadowAlpha = ShadowDarkness / 255f;
+			float fadeLeft = ShadowFadeTimer / ShadowFadeTime;
+			float amt = fadeLeft * shadowAlpha;
 			if (ShadowFadeIn)
 			{
-				ShadowMaterial.SetColor ("_Colour", new Color(0f, 0f, 0f, castShades - amt));
+				ShadowMaterial.SetColor ("_Colour", new Color(0f, 0f, 0f, shadowAlpha - amt));
 			}
 			else
 			{
@@ -1085,10 +1085,10 @@ public class PlayerScript : MonoBehaviour
 		if (AllowIllusionJump)
 		{
 			// another new idea to make it work, if we move on a new 'plane' based perspective - to still look nice we need to correct based on where we were before
-			Vector3 screenPointTrue = Camera.main.transform.position;
+			Vector3 cameraPos = Camera.main.transform.position;
 			
-			float dist1 = (screenPointTrue - StartMovePos).sqrMagnitude;
-			float dist2 = (screenPointTrue - newObjPos).sqrMagnitude;
+			float dist1 = (cameraPos - StartMovePos).sqrMagnitude;
+			float dist2 = (cameraPos - newObjPos).sqrMagnitude;
 			
 			float distDiff = Mathf.Abs(dist2 - dist1);
 			
@@ -1194,10 +1194,10 @@ public class PlayerScript : MonoBehaviour
 		PlayerState = State.Walking;
 		
 		//Start the level immediately after
-		Vector3 EuArr = transform.localRotation.eulerAngles;
-		EuArr.x = 0;
-		EuArr.z = 0;
-		transform.localRotation = Quaternion.Euler(EuArr);
+		Vector3 euler = transform.localRotation.eulerAngles;
+		euler.x = 0;
+		euler.z = 0;
+		transform.localRotation = Quaternion.Euler(euler);
 		
 		GameManager.instance.StartLevelTimer();
 		WalkingSFX.UnPause();
