@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 9: the action types: animation segments, reverse, trigger on count, counters, rotation, camera moves and the jack boss
+/// The action types: animation segments, reverse, trigger on count, counters, rotation, camera moves and the jack boss
 /// </summary>
 public class ActionTests : GameTest
 {

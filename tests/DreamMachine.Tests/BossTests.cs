@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 18: the head boss aims and fires along its paths, the monkey boss delivers clue blocks until its hits are up
+/// The head boss aims and fires along its paths, the monkey boss delivers clue blocks until its hits are up
 /// (the jack in the box is in ActionTests)
 /// </summary>
 public class BossTests : GameTest

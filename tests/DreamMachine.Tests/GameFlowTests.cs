@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 1-4 and 10: boot, frontend, level intro, robot walking, level end and score
+/// Boot, frontend, level intro, robot walking, level end and score
 /// </summary>
 public class GameFlowTests : GameTest
 {

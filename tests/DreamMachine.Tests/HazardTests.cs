@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 5: kill zones and killer robots kill the player; a shield upgrade saves it once; the level reloads after the explosion
+/// Kill zones and killer robots kill the player; a shield upgrade saves it once; the level reloads after the explosion
 /// </summary>
 public class HazardTests : GameTest
 {

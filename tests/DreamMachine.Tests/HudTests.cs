@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 11: the in-game HUD, the pause menu and the level navigation buttons
+/// The in-game HUD, the pause menu and the level navigation buttons
 /// </summary>
 public class HudTests : GameTest
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 7: touches on interactables, taps on robots, holding, and 3D touch force through LevelInput
+/// Touches on interactables, taps on robots, holding, and 3D touch force through LevelInput
 /// </summary>
 public class InputTests : GameTest
 {

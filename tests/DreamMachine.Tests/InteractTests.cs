@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 8: rotatable, lever, pulley and pump objects moved as LevelInput moves them, driving their actions
+/// Rotatable, lever, pulley and pump objects moved as LevelInput moves them, driving their actions
 /// </summary>
 public class InteractTests : GameTest
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 21: level tools: static flags, internal face removal, exits, sub-level loading and movable blocks
+/// Level tools: static flags, internal face removal, exits, sub-level loading and movable blocks
 /// </summary>
 public class LevelToolsTests : GameTest
 {

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 12 and 13: the options screen and the credits
+/// The options screen and the credits
 /// </summary>
 public class OptionsTests : GameTest
 {

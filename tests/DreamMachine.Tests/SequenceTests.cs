@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 20: the intro sequence's animation events
+/// The intro sequence's animation events
 /// </summary>
 public class SequenceTests : GameTest
 {

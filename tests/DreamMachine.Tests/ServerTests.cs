@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 14: the log on to the game server and what its reply does to the game
+/// The log on to the game server and what its reply does to the game
 /// </summary>
 public class ServerTests : GameTest
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 15: Facebook, Twitter and the posting bonus; Google Play sign in, scores, achievements and their screens
+/// Facebook, Twitter and the posting bonus; Google Play sign in, scores, achievements and their screens
 /// </summary>
 public class SocialTests : GameTest
 {

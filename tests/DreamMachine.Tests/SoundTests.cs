@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 17: UI sounds, fading audio, motifs, SFX and effect triggers, theme music and camera shake
+/// UI sounds, fading audio, motifs, SFX and effect triggers, theme music and camera shake
 /// </summary>
 public class SoundTests : GameTest
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 16: themes on the shader materials, per-frame material animation, fog and the vignette
+/// Themes on the shader materials, per-frame material animation, fog and the vignette
 /// </summary>
 public class ThemeTests : GameTest
 {

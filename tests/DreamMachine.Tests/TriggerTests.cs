@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 6: buttons, switches, pressure pads and trigger areas driving their actions
+/// Buttons, switches, pressure pads and trigger areas driving their actions
 /// </summary>
 public class TriggerTests : GameTest
 {

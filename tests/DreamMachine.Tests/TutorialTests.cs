@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 19: the tutorial steps, the finger's modes and its ripple
+/// The tutorial steps, the finger's modes and its ripple
 /// </summary>
 public class TutorialTests : GameTest
 {
